@@ -1,0 +1,13 @@
+using Rentetor.Tools.GUI;
+using UnityEngine;
+
+namespace Rentetor.Tools.Options
+{
+    /// <summary>
+    /// Binds option sheets to their UI through the generic selectable bridge.
+    /// </summary>
+    [AddComponentMenu("Rentetor/Options/OptionBridge")]
+    class OptionBridge : SelectableUIBride<OptionSheet, OptionReference, OptionUiElement, OptionUI>
+    {
+    }
+}
