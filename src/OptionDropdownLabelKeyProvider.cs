@@ -8,11 +8,6 @@ using UnityEngine.Localization.Tables;
 
 namespace Rentetor.Tools.Options
 {
-    internal interface IOptionDropdownLabelProvider
-    {
-        bool TryComputeLabel(SOptionDropdownData data, ref Localization.LocalizedStringHandler handler, out string fallback);
-    }
-
     [CreateAssetMenu(fileName = "OptionDropdownLabelKeyProvider.provider.asset",
         menuName = "Rentetor/Options/OptionDropdownLabelKeyProvider")]
     internal class OptionDropdownLabelKeyProvider : OptionData, IOptionDropdownLabelProvider

@@ -20,6 +20,12 @@ namespace Rentetor.Tools.Options
             Selector = selector;
             ID = uniqueId;
         }
+        /// <summary>
+        /// Seed data for a sheet whose selector is not known.
+        /// </summary>
+        public SOptionDropdownData(OptionSheet sheet) : this(sheet, null, sheet.Safe()?.UniqueId)
+        {
+        }
         public SOptionDropdownData CreateNewId(string uniqueId)
         {
             // Sheet and Selector are kept and only the id is changed, which lets a provider make

@@ -6,15 +6,6 @@ using UnityEngine;
 namespace Rentetor.Tools.Options
 {
     /// <summary>
-    /// Implemented by selectors that can list their dropdown entries, so labels and localization
-    /// keys can be built from them.
-    /// </summary>
-    public interface IOptionDropdownProvider
-    {
-        public bool TryFillOptions(SOptionDropdownData baseData, ICollection<SOptionDropdownData> options);
-    }
-
-    /// <summary>
     /// Resolution dropdown: values are keyed by SResolution.UniqueId, and the offered list depends
     /// on the fullscreen mode, the ratio range and the configured valid resolutions.
     /// </summary>

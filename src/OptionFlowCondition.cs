@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Rentetor.Tools.FSM;
 using Rentetor.Tools.GUI;
-using Values;
+using Rentetor.Tools.Values;
 using UnityEngine;
 
 namespace Rentetor.Tools.Options

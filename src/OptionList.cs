@@ -1,4 +1,4 @@
-using Values;
+using Rentetor.Tools.Values;
 using UnityEngine;
 
 namespace Rentetor.Tools.Options

@@ -5,12 +5,6 @@ using Rentetor.Tools.Values;
 
 namespace Rentetor.Tools.Options
 {
-    public interface IOptionSlider
-    {
-        public Vector2 Range { get; }
-        public int Steps { get; }
-    }
-
     /// <summary>
     /// Slider option asset whose range and step count configure the controllers below.
     /// </summary>

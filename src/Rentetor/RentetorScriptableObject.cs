@@ -1,0 +1,9 @@
+namespace Rentetor
+{
+    /// <summary>
+    /// Base of the project's assets.
+    /// </summary>
+    public abstract class RentetorScriptableObject : UnityEngine.ScriptableObject
+    {
+    }
+}

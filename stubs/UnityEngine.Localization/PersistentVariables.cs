@@ -1,0 +1,25 @@
+// Stands in for Unity's Localization package, namespace UnityEngine.Localization.SmartFormat.PersistentVariables:
+// typed variables a LocalizedString puts into its text.
+using System;
+
+namespace UnityEngine.Localization.SmartFormat.PersistentVariables
+{
+    public interface IVariable
+    {
+        object GetSourceValue();
+    }
+
+    [Serializable]
+    public class Variable<T> : IVariable
+    {
+        public T Value { get; set; }
+        public object GetSourceValue() => Value;
+        public override string ToString() => Value?.ToString() ?? string.Empty;
+    }
+
+    [Serializable] public class StringVariable : Variable<string> { }
+    [Serializable] public class FloatVariable : Variable<float> { }
+    [Serializable] public class DoubleVariable : Variable<double> { }
+    [Serializable] public class IntVariable : Variable<int> { }
+    [Serializable] public class BoolVariable : Variable<bool> { }
+}

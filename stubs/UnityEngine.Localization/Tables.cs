@@ -1,0 +1,114 @@
+// Stands in for Unity's Localization package, namespace UnityEngine.Localization.Tables:
+// table and entry references, the shared key list of a table collection, and per-locale string tables.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Localization.Tables
+{
+    /// Names a table collection (only by name here).
+    [Serializable]
+    public struct TableReference : IEquatable<TableReference>
+    {
+        public enum Type { Empty, Name }
+
+        private readonly string _name;
+        private TableReference(string name) { _name = name; }
+
+        public string TableCollectionName => _name;
+        public Type ReferenceType => string.IsNullOrEmpty(_name) ? Type.Empty : Type.Name;
+
+        public static implicit operator TableReference(string name) => new TableReference(name);
+        public bool Equals(TableReference other) => string.Equals(_name ?? string.Empty, other._name ?? string.Empty, StringComparison.Ordinal);
+        public override bool Equals(object obj) => obj is TableReference other && Equals(other);
+        public override int GetHashCode() => (_name ?? string.Empty).GetHashCode();
+        public static bool operator ==(TableReference a, TableReference b) => a.Equals(b);
+        public static bool operator !=(TableReference a, TableReference b) => !a.Equals(b);
+        public override string ToString() => _name ?? string.Empty;
+    }
+
+    /// Names an entry of a table (only by key here).
+    [Serializable]
+    public struct TableEntryReference : IEquatable<TableEntryReference>
+    {
+        // Unity names the non-empty kind Key; Name is the same value.
+        public enum Type { Empty, Key, Name = Key }
+
+        private readonly string _key;
+        private TableEntryReference(string key) { _key = key; }
+
+        public string Key => _key;
+        public Type ReferenceType => string.IsNullOrEmpty(_key) ? Type.Empty : Type.Key;
+
+        public static implicit operator TableEntryReference(string key) => new TableEntryReference(key);
+        public bool Equals(TableEntryReference other) => string.Equals(_key ?? string.Empty, other._key ?? string.Empty, StringComparison.Ordinal);
+        public override bool Equals(object obj) => obj is TableEntryReference other && Equals(other);
+        public override int GetHashCode() => (_key ?? string.Empty).GetHashCode();
+        public static bool operator ==(TableEntryReference a, TableEntryReference b) => a.Equals(b);
+        public static bool operator !=(TableEntryReference a, TableEntryReference b) => !a.Equals(b);
+        public override string ToString() => _key ?? string.Empty;
+    }
+
+    /// The keys shared by every locale's table of one collection.
+    public class SharedTableData : ScriptableObject
+    {
+        [Serializable]
+        public class SharedTableEntry
+        {
+            public string Key { get; set; }
+            public long Id { get; set; }
+        }
+
+        private List<SharedTableEntry> _entries = new List<SharedTableEntry>();
+
+        public string TableCollectionName { get; set; }
+        public List<SharedTableEntry> Entries => _entries ??= new List<SharedTableEntry>();
+
+        public SharedTableEntry GetEntry(string key) => Entries.Find(e => e != null && e.Key == key);
+        public bool Contains(string key) => GetEntry(key) != null;
+
+        // Returns the existing entry when the key is already there; new ids follow the largest.
+        public SharedTableEntry AddKey(string key)
+        {
+            SharedTableEntry entry = GetEntry(key);
+            if (entry != null) return entry;
+            long id = 0;
+            foreach (SharedTableEntry e in Entries) if (e != null && e.Id > id) id = e.Id;
+            entry = new SharedTableEntry { Key = key, Id = id + 1 };
+            Entries.Add(entry);
+            return entry;
+        }
+    }
+
+    /// One locale's texts for a table collection.
+    public class StringTable : ScriptableObject
+    {
+        private Dictionary<string, StringTableEntry> _entries;
+        private Dictionary<string, StringTableEntry> Entries => _entries ??= new Dictionary<string, StringTableEntry>();
+
+        public LocaleIdentifier LocaleIdentifier { get; set; }
+        public SharedTableData SharedData { get; set; }
+        public string TableCollectionName => SharedData != null ? SharedData.TableCollectionName : null;
+
+        // Adds the key to the shared data (created if missing) and sets the text, replacing any.
+        public StringTableEntry AddEntry(string key, string localized)
+        {
+            if (SharedData == null) SharedData = CreateInstance<SharedTableData>();
+            SharedData.AddKey(key);
+            if (!Entries.TryGetValue(key, out StringTableEntry entry))
+                Entries[key] = entry = new StringTableEntry(key);
+            entry.Value = localized;
+            return entry;
+        }
+
+        public StringTableEntry GetEntry(string key)
+            => key != null && Entries.TryGetValue(key, out StringTableEntry entry) ? entry : null;
+    }
+
+    public class StringTableEntry
+    {
+        public StringTableEntry(string key) { Key = key; }
+        public string Key { get; }
+        public string Value { get; set; }
+        public string LocalizedValue => Value;
+    }
+}
