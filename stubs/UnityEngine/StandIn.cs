@@ -21,6 +21,43 @@ namespace UnityEngine
             f.SetValue(target, value);
         }
 
+        // Fills the fields named in pairs: "_name", value, "_other", value...
+        public static T Fill<T>(T target, params object[] fields)
+        {
+            for (int i = 0; i < fields.Length; i += 2) Set(target, (string)fields[i], fields[i + 1]);
+            return target;
+        }
+
+        // An asset as loading it gives it: named, its serialized fields filled.
+        public static T Asset<T>(string name, params object[] fields) where T : ScriptableObject
+        {
+            T asset = ScriptableObject.CreateInstance<T>();
+            asset.name = name;
+            return Fill(asset, fields);
+        }
+
+        // A component of a scene object, its serialized fields filled; Awake and OnEnable run when
+        // the object is (or becomes) active.
+        public static T Add<T>(GameObject gameObject, params object[] fields) where T : Component
+        {
+            bool active = gameObject.activeSelf;
+            gameObject.SetActive(false);
+            T component = Fill(gameObject.AddComponent<T>(), fields);
+            gameObject.SetActive(active);
+            return component;
+        }
+
+        // A [Serializable] class as the loader makes it: its parameterless constructor when it has
+        // one (any access), else no constructor, then its fields filled.
+        public static T New<T>(params object[] fields)
+        {
+            Type type = typeof(T);
+            object obj = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            return Fill((T)obj, fields);
+        }
+
         public static T Get<T>(object target, string field) => (T)FindField(target, field).GetValue(target);
 
         private static FieldInfo FindField(object target, string name)
