@@ -14,21 +14,22 @@ namespace UnityEngine.Localization
     /// A language the game can be shown in.
     public class Locale : ScriptableObject
     {
-        private string _localeName;
+        [SerializeField] private LocaleIdentifier m_Identifier;
+        [SerializeField] private string m_LocaleName;
         private MetadataCollection _metadata = new MetadataCollection();
 
-        public LocaleIdentifier Identifier { get; set; }
+        public LocaleIdentifier Identifier { get => m_Identifier; set => m_Identifier = value; }
 
         // Defaults to the culture's English name, or the bare code for an unknown culture.
         public string LocaleName
         {
             get
             {
-                if (!string.IsNullOrEmpty(_localeName)) return _localeName;
+                if (!string.IsNullOrEmpty(m_LocaleName)) return m_LocaleName;
                 CultureInfo culture = Identifier.CultureInfo;
                 return culture != null ? culture.EnglishName : Identifier.Code;
             }
-            set => _localeName = value;
+            set => m_LocaleName = value;
         }
 
         public MetadataCollection Metadata => _metadata ??= new MetadataCollection();
@@ -61,15 +62,15 @@ namespace UnityEngine.Localization
             ["Turkish"] = "tr", ["Ukrainian"] = "uk", ["Vietnamese"] = "vi",
         };
 
-        private readonly string _code;
+        [SerializeField] private string m_Code;
 
-        public LocaleIdentifier(string code) { _code = code ?? string.Empty; }
+        public LocaleIdentifier(string code) { m_Code = code ?? string.Empty; }
         public LocaleIdentifier(CultureInfo culture) : this(culture?.Name) { }
         // Mapped by the enum member's name; Unknown and unmapped languages give an empty code.
         public LocaleIdentifier(SystemLanguage language)
             : this(s_LanguageCodes.TryGetValue(language.ToString(), out string code) ? code : string.Empty) { }
 
-        public string Code => _code ?? string.Empty;
+        public string Code => m_Code ?? string.Empty;
 
         // Null for an empty code or a name that no culture knows. With ICU, .NET invents a
         // "user custom" culture for any well-formed name (e.g. "xx-INVALID"); those without a
@@ -78,10 +79,10 @@ namespace UnityEngine.Localization
         {
             get
             {
-                if (string.IsNullOrEmpty(_code)) return null;
+                if (string.IsNullOrEmpty(m_Code)) return null;
                 try
                 {
-                    CultureInfo culture = CultureInfo.GetCultureInfo(_code);
+                    CultureInfo culture = CultureInfo.GetCultureInfo(m_Code);
                     bool invented = (culture.CultureTypes & CultureTypes.UserCustomCulture) != 0
                         && string.IsNullOrEmpty(culture.ThreeLetterISOLanguageName);
                     return invented ? null : culture;
@@ -103,9 +104,12 @@ namespace UnityEngine.Localization
     }
 
     /// A table entry reference with local variables; resolves to the entry's formatted text.
+    /// The references are serialized; the local variables are not (the engine stand-in has no SerializeReference).
     [Serializable]
     public class LocalizedString : IVariable
     {
+        [SerializeField] private TableReference m_TableReference;
+        [SerializeField] private TableEntryReference m_TableEntryReference;
         private readonly Dictionary<string, IVariable> _variables = new Dictionary<string, IVariable>();
 
         public LocalizedString() { }
@@ -115,8 +119,8 @@ namespace UnityEngine.Localization
             TableEntryReference = entry;
         }
 
-        public TableReference TableReference { get; set; }
-        public TableEntryReference TableEntryReference { get; set; }
+        public TableReference TableReference { get => m_TableReference; set => m_TableReference = value; }
+        public TableEntryReference TableEntryReference { get => m_TableEntryReference; set => m_TableEntryReference = value; }
         public Locale LocaleOverride { get; set; }
 
         public bool IsEmpty => TableReference.ReferenceType == TableReference.Type.Empty

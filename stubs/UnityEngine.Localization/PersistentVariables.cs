@@ -12,7 +12,8 @@ namespace UnityEngine.Localization.SmartFormat.PersistentVariables
     [Serializable]
     public class Variable<T> : IVariable
     {
-        public T Value { get; set; }
+        [SerializeField] private T m_Value;
+        public T Value { get => m_Value; set => m_Value = value; }
         public object GetSourceValue() => Value;
         public override string ToString() => Value?.ToString() ?? string.Empty;
     }

@@ -11,19 +11,19 @@ namespace UnityEngine.Localization.Tables
     {
         public enum Type { Empty, Name }
 
-        private readonly string _name;
-        private TableReference(string name) { _name = name; }
+        [SerializeField] private string m_TableCollectionName;
+        private TableReference(string name) { m_TableCollectionName = name; }
 
-        public string TableCollectionName => _name;
-        public Type ReferenceType => string.IsNullOrEmpty(_name) ? Type.Empty : Type.Name;
+        public string TableCollectionName => m_TableCollectionName;
+        public Type ReferenceType => string.IsNullOrEmpty(m_TableCollectionName) ? Type.Empty : Type.Name;
 
         public static implicit operator TableReference(string name) => new TableReference(name);
-        public bool Equals(TableReference other) => string.Equals(_name ?? string.Empty, other._name ?? string.Empty, StringComparison.Ordinal);
+        public bool Equals(TableReference other) => string.Equals(m_TableCollectionName ?? string.Empty, other.m_TableCollectionName ?? string.Empty, StringComparison.Ordinal);
         public override bool Equals(object obj) => obj is TableReference other && Equals(other);
-        public override int GetHashCode() => (_name ?? string.Empty).GetHashCode();
+        public override int GetHashCode() => (m_TableCollectionName ?? string.Empty).GetHashCode();
         public static bool operator ==(TableReference a, TableReference b) => a.Equals(b);
         public static bool operator !=(TableReference a, TableReference b) => !a.Equals(b);
-        public override string ToString() => _name ?? string.Empty;
+        public override string ToString() => m_TableCollectionName ?? string.Empty;
     }
 
     /// Names an entry of a table (only by key here).
@@ -33,19 +33,19 @@ namespace UnityEngine.Localization.Tables
         // Unity names the non-empty kind Key; Name is the same value.
         public enum Type { Empty, Key, Name = Key }
 
-        private readonly string _key;
-        private TableEntryReference(string key) { _key = key; }
+        [SerializeField] private string m_Key;
+        private TableEntryReference(string key) { m_Key = key; }
 
-        public string Key => _key;
-        public Type ReferenceType => string.IsNullOrEmpty(_key) ? Type.Empty : Type.Key;
+        public string Key => m_Key;
+        public Type ReferenceType => string.IsNullOrEmpty(m_Key) ? Type.Empty : Type.Key;
 
         public static implicit operator TableEntryReference(string key) => new TableEntryReference(key);
-        public bool Equals(TableEntryReference other) => string.Equals(_key ?? string.Empty, other._key ?? string.Empty, StringComparison.Ordinal);
+        public bool Equals(TableEntryReference other) => string.Equals(m_Key ?? string.Empty, other.m_Key ?? string.Empty, StringComparison.Ordinal);
         public override bool Equals(object obj) => obj is TableEntryReference other && Equals(other);
-        public override int GetHashCode() => (_key ?? string.Empty).GetHashCode();
+        public override int GetHashCode() => (m_Key ?? string.Empty).GetHashCode();
         public static bool operator ==(TableEntryReference a, TableEntryReference b) => a.Equals(b);
         public static bool operator !=(TableEntryReference a, TableEntryReference b) => !a.Equals(b);
-        public override string ToString() => _key ?? string.Empty;
+        public override string ToString() => m_Key ?? string.Empty;
     }
 
     /// The keys shared by every locale's table of one collection.
@@ -54,14 +54,17 @@ namespace UnityEngine.Localization.Tables
         [Serializable]
         public class SharedTableEntry
         {
-            public string Key { get; set; }
-            public long Id { get; set; }
+            [SerializeField] private string m_Key;
+            [SerializeField] private long m_Id;
+            public string Key { get => m_Key; set => m_Key = value; }
+            public long Id { get => m_Id; set => m_Id = value; }
         }
 
-        private List<SharedTableEntry> _entries = new List<SharedTableEntry>();
+        [SerializeField] private string m_TableCollectionName;
+        [SerializeField] private List<SharedTableEntry> m_Entries = new List<SharedTableEntry>();
 
-        public string TableCollectionName { get; set; }
-        public List<SharedTableEntry> Entries => _entries ??= new List<SharedTableEntry>();
+        public string TableCollectionName { get => m_TableCollectionName; set => m_TableCollectionName = value; }
+        public List<SharedTableEntry> Entries => m_Entries ??= new List<SharedTableEntry>();
 
         public SharedTableEntry GetEntry(string key) => Entries.Find(e => e != null && e.Key == key);
         public bool Contains(string key) => GetEntry(key) != null;
@@ -79,14 +82,16 @@ namespace UnityEngine.Localization.Tables
         }
     }
 
-    /// One locale's texts for a table collection.
+    /// One locale's texts for a table collection (the texts are not serialized here).
     public class StringTable : ScriptableObject
     {
+        [SerializeField] private LocaleIdentifier m_LocaleId;
+        [SerializeField] private SharedTableData m_SharedData;
         private Dictionary<string, StringTableEntry> _entries;
         private Dictionary<string, StringTableEntry> Entries => _entries ??= new Dictionary<string, StringTableEntry>();
 
-        public LocaleIdentifier LocaleIdentifier { get; set; }
-        public SharedTableData SharedData { get; set; }
+        public LocaleIdentifier LocaleIdentifier { get => m_LocaleId; set => m_LocaleId = value; }
+        public SharedTableData SharedData { get => m_SharedData; set => m_SharedData = value; }
         public string TableCollectionName => SharedData != null ? SharedData.TableCollectionName : null;
 
         // Adds the key to the shared data (created if missing) and sets the text, replacing any.

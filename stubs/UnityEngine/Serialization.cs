@@ -74,6 +74,21 @@ namespace UnityEngine
             return ctor == null ? RuntimeHelpers.GetUninitializedObject(t) : ctor.Invoke(BindingFlags.DoNotWrapExceptions, null, null, null);
         }
 
+        // Unity's loader never leaves a serialized string, list or [Serializable] class null.
+        internal static T FillDefaults<T>(T obj, int depth = 0)
+        {
+            foreach (FieldInfo f in Fields(obj.GetType()))
+            {
+                if (f.GetValue(obj) != null || f.FieldType.IsValueType) continue;
+                Kind kind = KindOf(f.FieldType);
+                if (f.FieldType == typeof(string)) f.SetValue(obj, string.Empty);
+                else if (kind == Kind.List) f.SetValue(obj, Create(f.FieldType));
+                else if (kind == Kind.Array) f.SetValue(obj, Array.CreateInstance(ElementOf(f.FieldType), 0));
+                else if (kind == Kind.Composite && depth < 7) f.SetValue(obj, FillDefaults(Create(f.FieldType), depth + 1));
+            }
+            return obj;
+        }
+
         internal static void CopyFields(object from, object to, Type t, IDictionary<Object, Object> map)
         {
             foreach (FieldInfo f in Fields(t)) f.SetValue(to, Copy(f.GetValue(from), f.FieldType, map));

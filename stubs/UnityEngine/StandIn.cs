@@ -31,7 +31,7 @@ namespace UnityEngine
         // An asset as loading it gives it: named, its serialized fields filled.
         public static T Asset<T>(string name, params object[] fields) where T : ScriptableObject
         {
-            T asset = ScriptableObject.CreateInstance<T>();
+            T asset = Serial.FillDefaults(ScriptableObject.CreateInstance<T>());
             asset.name = name;
             return Fill(asset, fields);
         }
@@ -42,7 +42,7 @@ namespace UnityEngine
         {
             bool active = gameObject.activeSelf;
             gameObject.SetActive(false);
-            T component = Fill(gameObject.AddComponent<T>(), fields);
+            T component = Fill(Serial.FillDefaults(gameObject.AddComponent<T>()), fields);
             gameObject.SetActive(active);
             return component;
         }
@@ -55,7 +55,7 @@ namespace UnityEngine
             object obj = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(type, true)
                 : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
-            return Fill((T)obj, fields);
+            return Fill(Serial.FillDefaults((T)obj), fields);
         }
 
         public static T Get<T>(object target, string field) => (T)FindField(target, field).GetValue(target);
