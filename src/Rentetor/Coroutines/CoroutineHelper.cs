@@ -36,8 +36,8 @@ namespace Rentetor.Helpers.Coroutines
 
         public static WaitForRentetorCoroutine StartCoroutine(IEnumerator routine)
         {
-            WaitForRentetorCoroutine wait = new WaitForRentetorCoroutine();
-            wait.Coroutine = Runner.StartCoroutine(Track(routine, wait));
+            WaitForRentetorCoroutine wait = new WaitForRentetorCoroutine() { Runner = Runner };
+            wait.Coroutine = wait.Runner.StartCoroutine(Track(routine, wait));
             return wait;
         }
 
@@ -53,9 +53,8 @@ namespace Rentetor.Helpers.Coroutines
             if (wait.IsNullOrStopped())
                 return;
 
+            wait.Runner.StopCoroutine(wait.Coroutine);
             wait.IsRunning = false;
-            if (_runner.IsNotNull())
-                _runner.StopCoroutine(wait.Coroutine);
         }
 
         private static IEnumerator Track(IEnumerator routine, WaitForRentetorCoroutine wait)
@@ -71,8 +70,17 @@ namespace Rentetor.Helpers.Coroutines
     public class WaitForRentetorCoroutine : IEnumerator
     {
         internal Coroutine Coroutine;
+        internal MonoBehaviour Runner;
+        private bool _running = true;
 
-        public bool IsRunning { get; internal set; } = true;
+        /// <summary>
+        /// False once the routine has ended, was stopped, or its runner was destroyed with it.
+        /// </summary>
+        public bool IsRunning
+        {
+            get => _running && Runner.IsNotNull();
+            internal set => _running = value;
+        }
 
         public object Current => null;
 
