@@ -63,11 +63,11 @@ namespace Rentetor.Tools.Options
 
         public int CompareTo(SResolution other)
         {
-            // Orders by height first; width only adds to the magnitude, so the sign comes from
-            // height alone. For equal heights it returns 0 or a negative value, which means the
-            // ordering does not stay antisymmetric.
-            int wDiff = _width.CompareTo(other._width);
-            int hDiff = _height.CompareTo(other._height);
+            // The sign comes from height alone, the magnitude is the distance in pixels on both axes.
+            // For equal heights it returns 0 or a negative value, which means the ordering does
+            // not stay antisymmetric.
+            int wDiff = _width - other._width;
+            int hDiff = _height - other._height;
             if(hDiff > 0)
             {
                 return hDiff + Mathf.Abs(wDiff);
