@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Rentetor.Tools.Extensions;
 
 namespace Rentetor.Tools
 {
@@ -36,7 +37,7 @@ namespace Rentetor.Tools
         {
             foreach (KeyValuePair<TKey, TValue> pair in dictionary)
             {
-                if (EqualityComparer<TValue>.Default.Equals(pair.Value, value))
+                if (pair.Value.SafeEquals(value))
                 {
                     key = pair.Key;
                     return true;

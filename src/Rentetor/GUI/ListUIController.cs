@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using Rentetor.Tools.References;
-using Rentetor.Tools.Values;
 using UnityEngine;
 
 namespace Rentetor.Tools.GUI
@@ -10,35 +8,20 @@ namespace Rentetor.Tools.GUI
     /// Shows a list through one pooled controller item a list entry, with separators between them
     /// when <see cref="UseSeparator"/>; rebuilt when <see cref="DataSource"/> changes or on <see cref="OverrideItems"/>.
     /// </summary>
-    public abstract class ListUIController<TItem, TControllerItem> : MonoBehaviour
+    public abstract class ListUIController<TItem, TControllerItem> : DataSourceView<TItem>
         where TControllerItem : UIControllerItem<TItem>
     {
         private readonly List<TControllerItem> _items = new List<TControllerItem>();
         private readonly List<PoolableTransform> _separators = new List<PoolableTransform>();
-        private Action _onDataSourceChangeCallback;
 
-        protected abstract ListValue<TItem> DataSource { get; }
         protected abstract Pooler<TControllerItem> Pooler { get; }
         protected abstract Pooler<PoolableTransform> PoolerSeparator { get; }
         protected abstract bool UseSeparator { get; }
 
-        private Action OnDataSourceChangeCallback => _onDataSourceChangeCallback ??= OnDataSourceChange;
-
-        protected virtual void OnEnable()
-        {
-            if (DataSource.IsNull())
-                return;
-
-            DataSource.Listen(this, OnDataSourceChangeCallback, true);
-            OnDataSourceChange();
-        }
-
-        protected virtual void OnDisable() => DataSource.Safe()?.Listen(this, OnDataSourceChangeCallback, false);
-
         /// <summary>
         /// Rows already shown are set up again in place; rows left over go back to the pool.
         /// </summary>
-        public void OverrideItems(IEnumerable<TItem> items)
+        public override void OverrideItems(IEnumerable<TItem> items)
         {
             foreach (PoolableTransform separator in _separators)
                 PoolerSeparator.Free(separator);
@@ -68,14 +51,6 @@ namespace Rentetor.Tools.GUI
                 _items.RemoveAt(i);
             }
         }
-
-        private void Place(Transform child)
-        {
-            child.SafeSetParent(transform);
-            child.SetAsLastSibling();
-        }
-
-        private void OnDataSourceChange() => OverrideItems(DataSource.GetValue);
     }
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Rentetor.Tools.References;
-using Rentetor.Tools.Values;
 using UnityEngine;
 
 namespace Rentetor.Tools.GUI
@@ -10,33 +9,19 @@ namespace Rentetor.Tools.GUI
     /// Shows each item through a pooled <typeparamref name="TSelectorItem"/>; a click on one selects its item.
     /// The items come from <see cref="DataSource"/>, followed while enabled, or from <see cref="OverrideItems"/>.
     /// </summary>
-    public abstract class Selector<TItem, TSelectorItem> : MonoBehaviour
+    public abstract class Selector<TItem, TSelectorItem> : DataSourceView<TItem>
         where TItem : class
         where TSelectorItem : SelectorItem<TItem>
     {
         private readonly List<TSelectorItem> _items = new List<TSelectorItem>();
-        private Action _onDataSourceChangeCallback;
         private Action<TItem> _selectCallback;
 
         protected abstract Pooler<TSelectorItem> Pooler { get; }
-        protected abstract ListValue<TItem> DataSource { get; }
         protected abstract Reference<TItem> SelectedItem { get; }
 
-        private Action OnDataSourceChangeCallback => _onDataSourceChangeCallback ??= OnDataSourceChange;
         private Action<TItem> SelectCallback => _selectCallback ??= Select;
 
-        protected virtual void OnEnable()
-        {
-            if (DataSource.IsNull())
-                return;
-
-            DataSource.Listen(this, OnDataSourceChangeCallback, true);
-            OnDataSourceChange();
-        }
-
-        protected virtual void OnDisable() => DataSource.Safe()?.Listen(this, OnDataSourceChangeCallback, false);
-
-        public void OverrideItems(IEnumerable<TItem> items)
+        public override void OverrideItems(IEnumerable<TItem> items)
         {
             foreach (TSelectorItem item in _items)
                 Pooler.Free(item);
@@ -45,8 +30,7 @@ namespace Rentetor.Tools.GUI
             foreach (TItem item in items)
             {
                 TSelectorItem selectorItem = Pooler.Get();
-                selectorItem.transform.SafeSetParent(transform);
-                selectorItem.transform.SetAsLastSibling();
+                Place(selectorItem.transform);
                 selectorItem.SetUp(item, SelectCallback);
                 _items.Add(selectorItem);
             }
@@ -59,8 +43,6 @@ namespace Rentetor.Tools.GUI
         }
 
         protected virtual void OnSelected(TItem item) { }
-
-        private void OnDataSourceChange() => OverrideItems(DataSource.GetValue);
     }
 
     /// <summary>

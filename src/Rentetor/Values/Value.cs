@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Rentetor.Tools.Extensions;
 using UnityEngine;
 
 namespace Rentetor.Tools.Values
@@ -64,7 +65,7 @@ namespace Rentetor.Tools.Values
 
         public static void SafeSetIfValueChanged<T>(this Value<T> value, T newValue)
         {
-            if (value.IsNull() || (value.HasValue && EqualityComparer<T>.Default.Equals(value.GetValue, newValue)))
+            if (value.IsNull() || (value.HasValue && value.GetValue.SafeEquals(newValue)))
                 return;
 
             value.SetValue(newValue);
