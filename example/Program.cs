@@ -128,7 +128,7 @@ static class Program
             StringTable table = StandIn.Asset<StringTable>("Options_" + code);
             table.LocaleIdentifier = code;
             table.SharedData = shared;
-            table.AddEntry("rate", code == "en" ? "{rate} Hz" : "{rate} Hz");
+            table.AddEntry("rate", "{rate} Hz");
             table.AddEntry("scale", "x{value}");
             table.AddEntry("system", code == "fr" ? "{native} (système)" : "{native} (system)");
             settings.GetStringDatabase().Tables.Add(table);
