@@ -171,7 +171,7 @@ static class Program
     {
         GameObject go = Controller(sheet.name);
         BoolTarget shown = Add<BoolTarget>(go);
-        BoolTargetGetter toggle = Add<BoolTargetGetter>(go);
+        BoolTargetGetter toggle = StandIn.Add<BoolTargetGetter>(shown.gameObject);
         StandIn.Add<OptionBoolSelectorController>(go, "_needApply", _needApply, "_target", shown, "_getter", toggle).SetSheet(sheet);
         go.SetActive(true);
         Rows.Add((sheet.name, () => shown.GetValue() ? "on" : "off"));
@@ -183,9 +183,9 @@ static class Program
         GameObject go = Controller(sheet.name);
         FloatTarget value = Add<FloatTarget>(go), step = Add<FloatTarget>(go);
         IntTarget steps = Add<IntTarget>(go);
-        FloatTargetGetter slider = Add<FloatTargetGetter>(go);
+        FloatTargetGetter slider = StandIn.Add<FloatTargetGetter>(step.gameObject);
         BoolTarget muted = Add<BoolTarget>(go);
-        mute = Add<BoolTargetGetter>(go);
+        mute = StandIn.Add<BoolTargetGetter>(muted.gameObject);
         T controller = StandIn.Add<T>(go, "_needApply", _needApply, "_target", value, "_stepValueTarget", step, "_stepsTarget", steps, "_stepValueGetter", slider);
         if (controller is OptionAudioVolumeSelectorController)
             StandIn.Fill(controller, "_muteTarget", muted, "_muteGetter", mute);

@@ -24,8 +24,8 @@ namespace Rentetor.Tools.Options.Tests
 
         static BoolTargetGetter Toggle(OptionSheet sheet, OptionList needApply, out BoolTarget shown)
         {
-            BoolTargetGetter getter = Ui<BoolTargetGetter>();
             shown = Ui<BoolTarget>();
+            BoolTargetGetter getter = StandIn.Add<BoolTargetGetter>(shown.gameObject);
             Controller<OptionBoolSelectorController>(sheet, needApply, "_target", shown, "_getter", getter);
             return getter;
         }
@@ -72,7 +72,7 @@ namespace Rentetor.Tools.Options.Tests
             FloatTarget stepValue = Ui<FloatTarget>(), value = Ui<FloatTarget>(), step = Ui<FloatTarget>();
             Vector2Target range = Ui<Vector2Target>(), stepRange = Ui<Vector2Target>();
             IntTarget steps = Ui<IntTarget>();
-            FloatTargetGetter getter = Ui<FloatTargetGetter>();
+            FloatTargetGetter getter = StandIn.Add<FloatTargetGetter>(stepValue.gameObject);
             OptionSliderSelectorController controller = Controller<OptionSliderSelectorController>(sheet, needApply, "_stepValueTarget", stepValue,
                 "_stepValueGetter", getter, "_stepValueRangeTarget", stepRange, "_target", value, "_rangeTarget", range, "_stepsTarget", steps, "_stepTarget", step);
 
@@ -101,11 +101,13 @@ namespace Rentetor.Tools.Options.Tests
             FmodAudioVCAHandle vca = StandIn.New<FmodAudioVCAHandle>("_path", "vca:/Music");
             OptionAudioVolumeSelector volume = Volume(new[] { bus }, new[] { vca }, "_range", new Vector2ValueRef(new Vector2(-80, 0)), "_steps", new IntValueRef(11));
             OptionSheet sheet = Sheet("Music", volume);
-            FloatTargetGetter gain = Ui<FloatTargetGetter>();
-            BoolTargetGetter mute = Ui<BoolTargetGetter>();
-            FloatTarget shown = Ui<FloatTarget>();
+            // The slider and the mute toggle are each one control: what it shows is what its getter reads.
+            FloatTarget step = Ui<FloatTarget>(), shown = Ui<FloatTarget>();
             BoolTarget muted = Ui<BoolTarget>();
-            Controller<OptionAudioVolumeSelectorController>(sheet, needApply, "_stepValueGetter", gain, "_muteGetter", mute, "_target", shown, "_muteTarget", muted);
+            FloatTargetGetter gain = StandIn.Add<FloatTargetGetter>(step.gameObject);
+            BoolTargetGetter mute = StandIn.Add<BoolTargetGetter>(muted.gameObject);
+            Controller<OptionAudioVolumeSelectorController>(sheet, needApply, "_stepValueTarget", step, "_stepValueGetter", gain,
+                "_muteGetter", mute, "_target", shown, "_muteTarget", muted);
 
             gain.SetValue(5); // step 5 of 10 over -80..0: a gain of -40
             Assert.True(volume.TryGetValue(out SVolumeOption selected));
@@ -119,6 +121,19 @@ namespace Rentetor.Tools.Options.Tests
             Assert.True(volume.PerformApply(sheet));
             Assert.Equal((0.5f, true), (bus.GetVolume(), bus.GetMute()));
             Assert.Equal((0.5f, true), (vca.GetVolume(), vca.GetMute()));
+
+            // Loaded muted at 0.9: a click on mute alone keeps the shown volume, a slider move alone keeps the shown mute.
+            volume.SetValue(new SVolumeOption(true, 0.9f));
+            string saved = sheet.Serialize();
+            sheet.Deserialize(saved);
+            Assert.Equal((true, 9f), (muted.GetValue(), step.GetValue()));
+            mute.SetValue(false);
+            volume.TryGetValue(out selected);
+            Assert.Equal(new SVolumeOption(false, 0.9f), selected);
+            sheet.Deserialize(saved);
+            gain.SetValue(5);
+            volume.TryGetValue(out selected);
+            Assert.Equal(new SVolumeOption(true, 0.5f), selected);
         }
 
         [Fact]

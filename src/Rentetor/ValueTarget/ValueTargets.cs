@@ -31,7 +31,8 @@ namespace Rentetor.Tools.ValueTarget
     }
 
     /// <summary>
-    /// The UI's input for a value: the user's change of it notifies the registered callbacks.
+    /// The UI's input for a value: the user's change of it notifies the registered callbacks. A
+    /// target on the same GameObject is the same control, so the getter reads what it shows.
     /// </summary>
     public abstract class TargetGetter<T> : MonoBehaviour
     {
@@ -39,14 +40,21 @@ namespace Rentetor.Tools.ValueTarget
 
         private Action<T> _onValueChanged;
 
-        public T GetValue() => _value;
+        private ValueTarget<T> Shown => GetComponent<ValueTarget<T>>();
+
+        public T GetValue()
+        {
+            ValueTarget<T> shown = Shown;
+            return shown.IsNull() ? _value : shown.GetValue();
+        }
 
         /// <summary>
-        /// The user's change, as the UI control reports it.
+        /// The user's change, as the UI control reports it; the control shows it at once.
         /// </summary>
         public void SetValue(T value)
         {
             _value = value;
+            Shown.SafeSetValue(value);
             _onValueChanged?.Invoke(value);
         }
 
