@@ -231,6 +231,17 @@ namespace Rentetor.Tools.Options.Tests
                 Offered(Resolutions("_validResolutions", new List<SResolution> { Res(3840, 2160) })));
         }
 
+        [Theory]
+        [InlineData(FullScreenMode.Windowed)]
+        [InlineData(FullScreenMode.ExclusiveFullScreen)]
+        public void ResetKeepsASizeChangeAskedInTheSameFrameAsTheRate(FullScreenMode mode)
+        {
+            Device(1600, 900, mode);
+            Sheet("Page", Sheet("Resolution", Resolutions()), Sheet("Rate", StandIn.Asset<OptionRefreshRateSelector>("Rate"))).Clear();
+            StandIn.Frame();
+            Assert.Equal((1920, 1080), (Screen.width, Screen.height));
+        }
+
         [Fact]
         public void RefreshRateListAndVSync()
         {

@@ -28,6 +28,12 @@ namespace Rentetor.Tools
 
         private static WaitForRentetorCoroutine _apply;
 
+        /// <summary>
+        /// The size last asked for, and the routine that waits for it to land.
+        /// </summary>
+        private static Vector2Int _size;
+        private static WaitForRentetorCoroutine _resize;
+
         public static SScreenResolution GetCurrent()
         {
             return new SScreenResolution()
@@ -42,6 +48,8 @@ namespace Rentetor.Tools
         {
             Screen.SetResolution(width, height, Screen.fullScreenMode);
             Wait(() => Screen.width == width && Screen.height == height);
+            _size = new Vector2Int(width, height);
+            _resize = _apply;
         }
 
         public static void SetFullScreenModeAsync(FullScreenMode mode)
@@ -51,12 +59,16 @@ namespace Rentetor.Tools
         }
 
         /// <summary>
-        /// Only exclusive fullscreen can switch the display's rate.
+        /// Only exclusive fullscreen can switch the display's rate; it keeps a size that is still landing.
         /// </summary>
         public static void SetRefreshRateAsync(RefreshRate rate)
         {
-            Screen.SetResolution(Screen.width, Screen.height, Screen.fullScreenMode, rate);
-            Wait(() => Screen.fullScreenMode != FullScreenMode.ExclusiveFullScreen || Screen.currentResolution.refreshRateRatio.Equals(rate));
+            if (Screen.fullScreenMode != FullScreenMode.ExclusiveFullScreen)
+                return;
+
+            Vector2Int size = _resize.IsNullOrStopped() ? new Vector2Int(Screen.width, Screen.height) : _size;
+            Screen.SetResolution(size.x, size.y, Screen.fullScreenMode, rate);
+            Wait(() => Screen.currentResolution.refreshRateRatio.Equals(rate));
         }
 
         /// <summary>
