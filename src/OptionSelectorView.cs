@@ -7,21 +7,16 @@ namespace Rentetor.Tools.Options
         [SerializeField] private Transform _root;
         [SerializeField] private OptionSelectorController _controller;
         [SerializeField] private OptionDataSelectorControllerPoolerData _pooler;
-        private OptionSheet _sheet;
         protected override void SetUp(OptionSheet sheet)
         {
             OptionDataSelectorControllerPoolerData targetPooler = null;
 
             sheet.Safe()?.TryGetData(out targetPooler);
-            OptionSheet previous = _sheet;
-            _sheet = sheet;
 
-            // The same pooler, including both being null, keeps the current controller; it is set
-            // up again only for another sheet.
+            // The same pooler, including both being null, keeps the current controller and skips
+            // re-setup.
             if (targetPooler == _pooler)
             {
-                if (previous != sheet)
-                    _controller.Safe()?.SetSheet(sheet);
                 return;
             }
 

@@ -25,7 +25,8 @@ namespace Rentetor.Tools.GUI
     }
 
     /// <summary>
-    /// Shows one item through each of its elements.
+    /// Shows one item through each of its elements; another item resets them first (an element
+    /// set to null lets go of what it showed), the same item is only shown again.
     /// </summary>
     public class SelectableUI<TItem, TReference, TElement> : SelectableUI<TItem>
         where TItem : class
@@ -36,7 +37,15 @@ namespace Rentetor.Tools.GUI
 
         public override void SetInstance(TItem item)
         {
+            if (Instance != item)
+                SetElements(null);
+
             base.SetInstance(item);
+            SetElements(item);
+        }
+
+        private void SetElements(TItem item)
+        {
             foreach (TElement element in _elements)
                 element.Safe()?.SetInstance(item);
         }
