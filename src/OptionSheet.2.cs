@@ -50,6 +50,10 @@ namespace Rentetor.Tools.Options
         }
         #endregion
 
+        #region Value Lookup Helpers
+        /// <summary>
+        /// Walks the values of this <see cref="OptionSheet"/>'s data and of their providers, with the data that holds each.
+        /// </summary>
         private IEnumerable<KeyValuePair<T, OptionData>> EnumerateValues<T, TData>()
             where TData : OptionData<T>
         {
@@ -75,18 +79,25 @@ namespace Rentetor.Tools.Options
                 }
             }
         }
-
+        /// <summary>
+        /// Gets the Value of a <typeparamref name="TData"/>, or the <paramref name="item"/> itself when it is a <typeparamref name="T"/>; false when it is neither.
+        /// </summary>
         private static bool TryGetItemValue<T, TData>(OptionData item, out T value)
             where TData : OptionData<T>
         {
             if (item is TData data)
+            {
                 value = ((OptionData<T>)data).Value;
-            else if (item is T self)
+                return true;
+            }
+            if (item is T self)
+            {
                 value = self;
-            else
-                value = default;
-
-            return value != null;
+                return true;
+            }
+            value = default;
+            return false;
         }
+        #endregion
     }
 }
