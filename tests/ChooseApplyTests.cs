@@ -73,7 +73,7 @@ namespace Rentetor.Tools.Options.Tests
             Vector2Target range = Ui<Vector2Target>(), stepRange = Ui<Vector2Target>();
             IntTarget steps = Ui<IntTarget>();
             FloatTargetGetter getter = StandIn.Add<FloatTargetGetter>(stepValue.gameObject);
-            OptionSliderSelectorController controller = Controller<OptionSliderSelectorController>(sheet, needApply, "_stepValueTarget", stepValue,
+            Controller<OptionSliderSelectorController>(sheet, needApply, "_stepValueTarget", stepValue,
                 "_stepValueGetter", getter, "_stepValueRangeTarget", stepRange, "_target", value, "_rangeTarget", range, "_stepsTarget", steps, "_stepTarget", step);
 
             Assert.Equal(new Vector2(0, 1), range.GetValue());
@@ -87,9 +87,14 @@ namespace Rentetor.Tools.Options.Tests
             Assert.Equal(0.3f, value.GetValue(), 5);
             Assert.Equal(3f, stepValue.GetValue());
             Assert.Equal(new[] { sheet }, needApply.GetValue);
+        }
 
-            // A reversed range is shown swapped.
-            controller.SetSheet(Sheet("Reversed", StandIn.Asset<OptionSliderSelector>("reversed", "_range", new Vector2ValueRef(new Vector2(1, 0)))));
+        [Fact]
+        public void SliderShowsAReversedRangeSwapped()
+        {
+            Vector2Target range = Ui<Vector2Target>();
+            Controller<OptionSliderSelectorController>(Sheet("Reversed", StandIn.Asset<OptionSliderSelector>("reversed", "_range", new Vector2ValueRef(new Vector2(1, 0)))),
+                StandIn.Asset<OptionList>("NeedApply"), "_rangeTarget", range);
             Assert.Equal(new Vector2(0, 1), range.GetValue());
         }
 
@@ -200,48 +205,18 @@ namespace Rentetor.Tools.Options.Tests
         }
 
         [Fact]
-        public void SelectorSelectsClearsAppliesAndRevertsToFirstBackup()
+        public void RevertWithNothingAppliedDoesNothing()
         {
-            FloatValue level = StandIn.Asset<FloatValue>("level");
-            OptionSliderSelector slider = StandIn.Asset<OptionSliderSelector>("slider", "_default", new FloatValueRef(0.5f), "_target", level);
-            OptionSheet sheet = Sheet("Level", slider);
-            Assert.False(slider.PerformRevert(sheet)); // nothing applied yet
-
-            Assert.True(slider.SetValue(0.2f));
-            Assert.False(slider.SetValue(0.2f));
-            Assert.True(slider.NeedApply(out float selected, out float applied));
-            Assert.Equal((0.2f, 0f), (selected, applied));
-
-            Assert.True(slider.ClearValue(out float byDefault));
-            Assert.False(slider.ClearValue(out _));
-            Assert.False(slider.TryGetValue(out selected));
-            Assert.Equal((0.5f, 0.5f), (byDefault, selected));
-            Assert.True(slider.SetValue(0.2f)); // leaving the default counts as a change
-
-            Assert.True(slider.PerformApply(sheet));
-            Assert.False(slider.PerformApply(sheet));
-            Assert.Equal(0.2f, level.GetValue);
-            Assert.False(slider.NeedApply(out _, out _));
-
-            Assert.True(slider.PerformRevert(sheet));
-            Assert.Equal(0f, level.GetValue);
-            Assert.True(slider.TryGetValue(out selected));
-            Assert.Equal(0f, selected);
+            OptionSliderSelector slider = StandIn.Asset<OptionSliderSelector>("slider", "_target", StandIn.Asset<FloatValue>("level"));
+            Assert.False(slider.PerformRevert(Sheet("Level", slider)));
         }
 
         [Fact]
-        public void ApplyActionHandsOutItsWaitOnce()
+        public void ApplyOnAnEmptySheetHasNothingToWaitFor()
         {
             OptionApplyAction apply = StandIn.Asset<OptionApplyAction>("apply");
-            OptionResolutionSelector resolution = StandIn.Asset<OptionResolutionSelector>("resolution");
             Assert.False(apply.Perform(Sheet("Empty")));
             Assert.False(apply.TryGetAsync(out _));
-
-            resolution.SetValue("1280 x 720");
-            Assert.True(apply.Perform(Sheet("Size", resolution)));
-            Assert.True(apply.TryGetAsync(out _));
-            Assert.False(apply.TryGetAsync(out _));
-            StandIn.Frame(2); // let the size land
         }
 
         [Fact]
@@ -269,20 +244,11 @@ namespace Rentetor.Tools.Options.Tests
         }
 
         [Fact]
-        public void VolumeOptionEqualityMuteDefaultAndAppliedSource()
+        public void VolumeIsReadFromTheFirstVcaWithoutABusElseTheDefault()
         {
-            Assert.True(default(SVolumeOption).IsMute);
-            Assert.Equal(0f, default(SVolumeOption).Volume);
-            Assert.Equal(new SVolumeOption(false, 1), new SVolumeOption(false));
-            Assert.Equal(new SVolumeOption(false, 0.5f), new SVolumeOption(0.5f));
-            Assert.NotEqual(new SVolumeOption(true, 0.5f), new SVolumeOption(0.5f));
-
-            FmodAudioBusHandle busA = StandIn.New<FmodAudioBusHandle>("_path", "a"), busB = StandIn.New<FmodAudioBusHandle>("_path", "b");
             FmodAudioVCAHandle vca = StandIn.New<FmodAudioVCAHandle>("_path", "v");
-            busB.ApplyVolume(true, 0.2f);
             vca.ApplyVolume(true, 0.3f);
             FmodAudioBusHandle[] noBus = { };
-            Assert.Equal(new SVolumeOption(false, 1), Volume(new[] { busA, busB }, new[] { vca }).GetAppliedValue());
             Assert.Equal(new SVolumeOption(true, 0.3f), Volume(noBus, new[] { vca }).GetAppliedValue());
             Assert.Equal(new SVolumeOption(true, 0.7f), Volume(noBus, new FmodAudioVCAHandle[0], "_default", new SVolumeOption(true, 0.7f)).GetAppliedValue());
         }

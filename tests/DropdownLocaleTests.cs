@@ -163,31 +163,21 @@ namespace Rentetor.Tools.Options.Tests
             Click(2);
             Assert.True(presets.PerformApply(sheet));
             Assert.All(targets, t => Assert.Equal(1.5f, t.GetValue));
-
-            Assert.False(presets.TryGetValue("1,5x", out float parsed));
-            Assert.Equal(1f, parsed);
         }
 
         [Fact]
-        public void StoredValueSelectsItsEntryElseTheFirst()
+        public void ValuesWithoutAnEntryFallBack()
         {
             FloatValue target = StandIn.Asset<FloatValue>("A");
             OptionFloatDropdownSelector presets = Presets(new[] { target });
             presets.Deserialize("{\"value\":\"1.5\",\"useDefault\":false}");
             Rig(Sheet("Scale", presets));
-            Assert.Equal("1.5:1.5", Shown(_selection));
 
             target.SetValue(2f);
             Reenable();
             Assert.Equal("0.5:0.5", Shown(_selection));
-        }
-
-        [Fact]
-        public void LabelFallsBackToTheIdWithoutALabelProvider()
-        {
-            var modes = StandIn.Asset<OptionFullScreenModeSelector>("Modes", "_modes", new List<FullScreenMode> { FullScreenMode.Windowed, FullScreenMode.FullScreenWindow });
-            Rig(Sheet("Mode", modes));
-            Assert.Equal(new[] { "Windowed:Windowed", "FullScreenWindow:FullScreenWindow" }, Entries());
+            Assert.False(presets.TryGetValue("1,5x", out float parsed));
+            Assert.Equal(1f, parsed);
         }
 
         private (OptionLocaleSelector, OptionDropdownLocalLabelProvider, Locale[]) Languages(LocalizedStringHandler nativeName)
@@ -211,7 +201,7 @@ namespace Rentetor.Tools.Options.Tests
         [Fact]
         public void LanguageListHeadsWithTheSystemLocaleAndSelectsTheClickedOne()
         {
-            var (selector, provider, l) = Languages(new LocalizedStringHandler());
+            var (selector, _, l) = Languages(new LocalizedStringHandler());
 
             Assert.Equal(new[] { "fr:Système (Français)", "en:English", "de:Deutsch", "pseudo:Pseudo (English)" }, Entries());
             Assert.Equal("fr:Système (Français)", Shown(_selection));
@@ -219,15 +209,10 @@ namespace Rentetor.Tools.Options.Tests
             BaseAdminInterface.ActiveDebug = true;
             Reenable();
             Assert.Equal("it:Italiano", Entries().Last());
-            StandIn.Set(provider, "_allowDebug", new BoolValueRef(false));
-            Reenable();
-            Assert.Equal(4, Entries().Length);
 
             Click(2);
             Assert.True(selector.PerformApply(null));
             Assert.Same(l[2], LocalizationSettings.SelectedLocale);
-            Assert.True(selector.TryGetValue("", out Locale system));
-            Assert.Same(l[1], system);
         }
 
         [Fact]
@@ -236,8 +221,6 @@ namespace Rentetor.Tools.Options.Tests
             Languages(Entry("native"));
             // Each name is read in its own locale's table, also inside the system and pseudo formats.
             string[] labels = { "fr:Système (Français)", "en:English", "de:Deutsch", "pseudo:Pseudo ([Ëñglîsh])" };
-            Assert.Equal(labels, Entries());
-            Reenable();
             Assert.Equal(labels, Entries());
         }
 

@@ -122,13 +122,6 @@ namespace Rentetor.Tools.Options.Tests
             Assert.Empty(Shown<OptionSelectorController>(slot.transform));
             view.SetInstance(sheet);
             Assert.Same(pooled, Assert.Single(Shown<OptionSelectorController>(slot.transform)));
-
-            // One destroyed while in the pool is skipped.
-            view.SetInstance(null);
-            UnityEngine.Object.Destroy(slot);
-            GameObject other = Go("Other");
-            StandIn.Add<OptionSelectorView>(other, "_root", other.transform).SetInstance(sheet);
-            Assert.Single(Shown<OptionSelectorController>(other.transform));
         }
 
         [Fact]

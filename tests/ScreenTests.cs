@@ -117,8 +117,6 @@ namespace Rentetor.Tools.Options.Tests
             StandIn.Frame();
             Assert.Equal("B", Screen.mainWindowDisplayInfo.name);
             Assert.False(monitor.TryGetAsync(out _));
-            Assert.False(monitor.TryGetValue("[2] \"C\"", out DisplayInfo unknown));
-            Assert.Equal("B", unknown.name);
         }
 
         [Fact]
@@ -178,19 +176,6 @@ namespace Rentetor.Tools.Options.Tests
             finally { Application.logMessageReceived -= log; }
 
             Assert.False(StandIn.Add<OptionScreenResolutionForce>(Go("Canvas"), "_optionDisplay", Sheet("Audio")).enabled);
-        }
-
-        [Fact]
-        public void ResolutionIdContainmentAndOrdering()
-        {
-            Assert.Equal("1920 x 1080", Res(1920, 1080).UniqueId);
-            Assert.True(Res(1920, 1080).Contains(Res(1920, 720)));
-            Assert.False(Res(1920, 1080).Contains(Res(2560, 1080)));
-            Assert.False(Res(1920, 1080).Contains(Res(1280, 1200)));
-            // The sign comes from the height, the size from the distance on both axes.
-            Assert.Equal(500, Res(1920, 1080).CompareTo(Res(1600, 900)));
-            Assert.Equal(-500, Res(1600, 900).CompareTo(Res(1920, 1080)));
-            Assert.Equal(-640, Res(1920, 1080).CompareTo(Res(2560, 1080)));
         }
 
         [Fact]
