@@ -12,7 +12,5 @@ namespace Sirenix.OdinInspector
             Text = text;
             Value = value;
         }
-
-        public override string ToString() => Text ?? Value?.ToString() ?? "";
     }
 }

@@ -123,22 +123,12 @@ namespace UnityEngine.Localization
         public TableEntryReference TableEntryReference { get => m_TableEntryReference; set => m_TableEntryReference = value; }
         public Locale LocaleOverride { get; set; }
 
-        public bool IsEmpty => TableReference.ReferenceType == TableReference.Type.Empty
-            || TableEntryReference.ReferenceType == TableEntryReference.Type.Empty;
-
         // Local variables, by name.
         public IVariable this[string name]
         {
             get => _variables[name];
             set => _variables[name] = value;
         }
-        public int Count => _variables.Count;
-        public IEnumerable<string> Keys => _variables.Keys;
-        public void Add(string name, IVariable variable) => _variables.Add(name, variable);
-        public bool TryGetValue(string name, out IVariable variable) => _variables.TryGetValue(name, out variable);
-        public bool ContainsKey(string name) => _variables.ContainsKey(name);
-        public bool Remove(string name) => _variables.Remove(name);
-        public void Clear() => _variables.Clear();
 
         public object GetSourceValue() => GetLocalizedString();
 
@@ -183,7 +173,5 @@ namespace UnityEngine.Localization
             }
             return result.ToString();
         }
-
-        public override string ToString() => $"{TableReference}/{TableEntryReference}";
     }
 }

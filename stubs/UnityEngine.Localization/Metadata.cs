@@ -38,15 +38,6 @@ namespace UnityEngine.Localization.Metadata
             if (metadata != null && !MetadataEntries.Contains(metadata)) MetadataEntries.Add(metadata);
         }
 
-        public bool RemoveMetadata(IMetadata metadata) => MetadataEntries.Remove(metadata);
-
-        public T GetMetadata<T>() where T : IMetadata
-        {
-            foreach (IMetadata entry in MetadataEntries)
-                if (entry is T found) return found;
-            return default;
-        }
-
         public bool HasMetadata<T>() where T : IMetadata
         {
             foreach (IMetadata entry in MetadataEntries)

@@ -15,12 +15,9 @@ namespace UnityEngine.Localization.SmartFormat.PersistentVariables
         [SerializeField] private T m_Value;
         public T Value { get => m_Value; set => m_Value = value; }
         public object GetSourceValue() => Value;
-        public override string ToString() => Value?.ToString() ?? string.Empty;
     }
 
     [Serializable] public class StringVariable : Variable<string> { }
     [Serializable] public class FloatVariable : Variable<float> { }
     [Serializable] public class DoubleVariable : Variable<double> { }
-    [Serializable] public class IntVariable : Variable<int> { }
-    [Serializable] public class BoolVariable : Variable<bool> { }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine.Localization.Settings
         List<Locale> Locales { get; }
         Locale GetLocale(LocaleIdentifier id);
         void AddLocale(Locale locale);
-        bool RemoveLocale(Locale locale);
     }
 
     [Serializable]
@@ -46,8 +45,6 @@ namespace UnityEngine.Localization.Settings
             if (locale == null || GetLocale(locale.Identifier) != null) return;
             Locales.Add(locale);
         }
-
-        public bool RemoveLocale(Locale locale) => Locales.Remove(locale);
 
         // The nearest available parent culture's locale (fr-CA -> fr), or null.
         public Locale FindFallbackLocale(LocaleIdentifier id)
@@ -98,8 +95,6 @@ namespace UnityEngine.Localization.Settings
         private LocalizedStringDatabase _stringDatabase = new LocalizedStringDatabase();
         private Locale _selectedLocale;
 
-        public event Action<Locale> OnSelectedLocaleChanged;
-
         public static LocalizationSettings Instance
         {
             get
@@ -114,12 +109,6 @@ namespace UnityEngine.Localization.Settings
         {
             get => Instance.GetSelectedLocale();
             set => Instance.SetSelectedLocale(value);
-        }
-
-        public static event Action<Locale> SelectedLocaleChanged
-        {
-            add => Instance.OnSelectedLocaleChanged += value;
-            remove => Instance.OnSelectedLocaleChanged -= value;
         }
 
         public static ILocalesProvider AvailableLocales => Instance.GetAvailableLocales();
@@ -140,13 +129,7 @@ namespace UnityEngine.Localization.Settings
 
         public Locale GetSelectedLocale() => _selectedLocale;
 
-        // Raises OnSelectedLocaleChanged when the locale changes.
-        public void SetSelectedLocale(Locale locale)
-        {
-            if (ReferenceEquals(_selectedLocale, locale)) return;
-            _selectedLocale = locale;
-            OnSelectedLocaleChanged?.Invoke(locale);
-        }
+        public void SetSelectedLocale(Locale locale) => _selectedLocale = locale;
 
         // What the package does at start: lets selectors prepare, then selects the first startup
         // locale they give (in order), or else the first available locale.

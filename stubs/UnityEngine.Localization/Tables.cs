@@ -7,7 +7,7 @@ namespace UnityEngine.Localization.Tables
 {
     /// Names a table collection (only by name here).
     [Serializable]
-    public struct TableReference : IEquatable<TableReference>
+    public struct TableReference
     {
         public enum Type { Empty, Name }
 
@@ -18,34 +18,18 @@ namespace UnityEngine.Localization.Tables
         public Type ReferenceType => string.IsNullOrEmpty(m_TableCollectionName) ? Type.Empty : Type.Name;
 
         public static implicit operator TableReference(string name) => new TableReference(name);
-        public bool Equals(TableReference other) => string.Equals(m_TableCollectionName ?? string.Empty, other.m_TableCollectionName ?? string.Empty, StringComparison.Ordinal);
-        public override bool Equals(object obj) => obj is TableReference other && Equals(other);
-        public override int GetHashCode() => (m_TableCollectionName ?? string.Empty).GetHashCode();
-        public static bool operator ==(TableReference a, TableReference b) => a.Equals(b);
-        public static bool operator !=(TableReference a, TableReference b) => !a.Equals(b);
-        public override string ToString() => m_TableCollectionName ?? string.Empty;
     }
 
     /// Names an entry of a table (only by key here).
     [Serializable]
-    public struct TableEntryReference : IEquatable<TableEntryReference>
+    public struct TableEntryReference
     {
-        // Unity names the non-empty kind Key; Name is the same value.
-        public enum Type { Empty, Key, Name = Key }
-
         [SerializeField] private string m_Key;
         private TableEntryReference(string key) { m_Key = key; }
 
         public string Key => m_Key;
-        public Type ReferenceType => string.IsNullOrEmpty(m_Key) ? Type.Empty : Type.Key;
 
         public static implicit operator TableEntryReference(string key) => new TableEntryReference(key);
-        public bool Equals(TableEntryReference other) => string.Equals(m_Key ?? string.Empty, other.m_Key ?? string.Empty, StringComparison.Ordinal);
-        public override bool Equals(object obj) => obj is TableEntryReference other && Equals(other);
-        public override int GetHashCode() => (m_Key ?? string.Empty).GetHashCode();
-        public static bool operator ==(TableEntryReference a, TableEntryReference b) => a.Equals(b);
-        public static bool operator !=(TableEntryReference a, TableEntryReference b) => !a.Equals(b);
-        public override string ToString() => m_Key ?? string.Empty;
     }
 
     /// The keys shared by every locale's table of one collection.
@@ -67,7 +51,6 @@ namespace UnityEngine.Localization.Tables
         public List<SharedTableEntry> Entries => m_Entries ??= new List<SharedTableEntry>();
 
         public SharedTableEntry GetEntry(string key) => Entries.Find(e => e != null && e.Key == key);
-        public bool Contains(string key) => GetEntry(key) != null;
 
         // Returns the existing entry when the key is already there; new ids follow the largest.
         public SharedTableEntry AddKey(string key)
@@ -100,7 +83,7 @@ namespace UnityEngine.Localization.Tables
             if (SharedData == null) SharedData = CreateInstance<SharedTableData>();
             SharedData.AddKey(key);
             if (!Entries.TryGetValue(key, out StringTableEntry entry))
-                Entries[key] = entry = new StringTableEntry(key);
+                Entries[key] = entry = new StringTableEntry();
             entry.Value = localized;
             return entry;
         }
@@ -111,8 +94,6 @@ namespace UnityEngine.Localization.Tables
 
     public class StringTableEntry
     {
-        public StringTableEntry(string key) { Key = key; }
-        public string Key { get; }
         public string Value { get; set; }
         public string LocalizedValue => Value;
     }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's script attributes: markers read by the serializer (SerializeField) and by
-// AddComponent (RequireComponent); the editor-only ones just hold their arguments.
+// Stand-in for Unity's script attributes: a marker read by the serializer (SerializeField); the
+// others just hold their arguments.
 using System;
 
 namespace UnityEngine
@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public string menuName { get; set; }
         public string fileName { get; set; }
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
@@ -22,7 +21,6 @@ namespace UnityEngine
         public string componentMenu { get; }
     }
 
-    // AddComponent adds the required component first when the GameObject lacks it.
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {

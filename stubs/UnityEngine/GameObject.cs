@@ -55,11 +55,6 @@ namespace UnityEngine
             if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
                 throw new ArgumentException($"Cannot add a component of type {type}.");
             if (type == typeof(Transform)) return transform;
-            foreach (RequireComponent need in type.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                Type required = need.requiredComponent;
-                if (required != null && !required.IsAbstract && GetComponent(required) is null) AddComponent(required);
-            }
             var c = (Component)Serial.Create(type);
             Attach(c);
             if (activeInHierarchy) Lifecycle.Wake(c);
@@ -206,8 +201,6 @@ namespace UnityEngine
 
         private List<Transform> Siblings => m_Parent?.m_Children;
 
-        public int GetSiblingIndex() => Siblings?.IndexOf(this) ?? 0;
-
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public void SetSiblingIndex(int index)
@@ -245,6 +238,5 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => CoroutineRunner.Start(this, routine);
         public void StopCoroutine(Coroutine routine) => CoroutineRunner.Stop(this, routine);
-        public void StopAllCoroutines() => CoroutineRunner.StopAll(this);
     }
 }

@@ -27,18 +27,6 @@ namespace UnityEngine
             return Encoding.UTF8.GetString(stream.ToArray());
         }
 
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-
-        public static object FromJson(string json, Type type)
-        {
-            if (typeof(Object).IsAssignableFrom(type))
-                throw new ArgumentException($"Cannot deserialize JSON to new instances of type '{type.Name}'.");
-            if (string.IsNullOrEmpty(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
-            object result = Serial.Create(type);
-            FromJsonOverwrite(json, result);
-            return result;
-        }
-
         // Sets the fields that the JSON names; the others keep their values.
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
@@ -84,7 +72,6 @@ namespace UnityEngine
                     else WriteObject(w, value, t, depth + 1);
                     return;
                 case Serial.Kind.List:
-                case Serial.Kind.Array:
                     w.WriteStartArray();
                     if (value is IEnumerable items)
                     {
@@ -133,20 +120,13 @@ namespace UnityEngine
                     ReadObject(json, value, t);
                     return true;
                 case Serial.Kind.List:
-                case Serial.Kind.Array:
                 {
                     if (json.ValueKind != JsonValueKind.Array) return false;
                     Type element = Serial.ElementOf(t);
-                    var items = new List<object>();
+                    var list = (IList)Serial.Create(t);
                     foreach (JsonElement item in json.EnumerateArray())
                     {
-                        items.Add(TryRead(item, element, null, out object read) ? read : Default(element));
-                    }
-                    IList list = t.IsArray ? Array.CreateInstance(element, items.Count) : (IList)Serial.Create(t);
-                    for (int i = 0; i < items.Count; i++)
-                    {
-                        if (t.IsArray) list[i] = items[i];
-                        else list.Add(items[i]);
+                        list.Add(TryRead(item, element, null, out object read) ? read : Default(element));
                     }
                     value = list;
                     return true;

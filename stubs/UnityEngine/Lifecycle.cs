@@ -98,7 +98,6 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour m_Owner;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
-        internal object m_Wait;
         internal bool m_Done;
         internal int m_Resumed = int.MinValue;
 
@@ -152,14 +151,12 @@ namespace UnityEngine
             s_Running.Remove(c);
         }
 
-        // One frame: each coroutine running before the step, and not waiting, goes on once.
+        // One frame: each coroutine running before the step goes on once.
         internal static void Step()
         {
             foreach (Coroutine c in s_Running.ToArray())
             {
                 if (c.m_Done || c.m_Resumed == Time.frameCount) continue;
-                if (c.m_Wait is Coroutine other && !other.m_Done) continue;
-                if (c.m_Wait is AsyncOperation op && !op.isDone) continue;
                 Resume(c);
             }
         }
@@ -172,12 +169,11 @@ namespace UnityEngine
                 return;
             }
             c.m_Resumed = Time.frameCount;
-            c.m_Wait = null;
             Advance(c);
         }
 
         // Runs up to the next wait. A yielded IEnumerator runs nested at once; its parent goes on
-        // as soon as it ends. Anything else but a Coroutine or AsyncOperation waits one frame.
+        // as soon as it ends. Anything else waits one frame.
         private static void Advance(Coroutine c)
         {
             while (!c.m_Done)
@@ -192,7 +188,7 @@ namespace UnityEngine
                     c.m_Stack.Pop();
                     if (c.m_Stack.Count == 0)
                     {
-                        Finish(c);
+                        Drop(c);
                         return;
                     }
                     continue;
@@ -203,18 +199,7 @@ namespace UnityEngine
                     c.m_Stack.Push(nested);
                     continue;
                 }
-                c.m_Wait = yielded;
                 return;
-            }
-        }
-
-        // The coroutines that wait for this one go on at once, as in Unity.
-        private static void Finish(Coroutine c)
-        {
-            Drop(c);
-            foreach (Coroutine waiter in s_Running.ToArray())
-            {
-                if (!waiter.m_Done && ReferenceEquals(waiter.m_Wait, c)) Resume(waiter);
             }
         }
     }

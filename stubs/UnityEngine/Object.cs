@@ -25,7 +25,6 @@ namespace UnityEngine
             return aDead || bDead ? aDead && bDead : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsDead(o);
 
         // Identity, except that a destroyed object equals null; matches the identity hash.
         public override bool Equals(object other) => other is null ? m_Destroyed : ReferenceEquals(this, other);

@@ -20,8 +20,6 @@ namespace UnityEngine
 
         public int CompareTo(RefreshRate other) => value.CompareTo(other.value);
         public bool Equals(RefreshRate other) => value.Equals(other.value);
-        public override bool Equals(object obj) => obj is RefreshRate other && Equals(other);
-        public override int GetHashCode() => value.GetHashCode();
         public override string ToString() => value.ToString(CultureInfo.InvariantCulture);
     }
 
@@ -30,8 +28,6 @@ namespace UnityEngine
         public int width;
         public int height;
         public RefreshRate refreshRateRatio;
-
-        public override string ToString() => $"{width} x {height} @ {refreshRateRatio}Hz";
     }
 
     public struct DisplayInfo : IEquatable<DisplayInfo>
@@ -43,8 +39,6 @@ namespace UnityEngine
 
         public bool Equals(DisplayInfo other) =>
             name == other.name && width == other.width && height == other.height && refreshRate.Equals(other.refreshRate);
-        public override bool Equals(object obj) => obj is DisplayInfo other && Equals(other);
-        public override int GetHashCode() => HashCode.Combine(name, width, height, refreshRate);
         public override string ToString() => $"{name} ({width} x {height} @ {refreshRate}Hz)";
     }
 

@@ -13,8 +13,8 @@ namespace UnityEngine
     internal static class Serial
     {
         // Value: primitives, strings, enums. Reference: UnityEngine.Object. Composite: a
-        // [Serializable] class or struct of one's own. List / Array: List<T> or T[] of those.
-        internal enum Kind { None, Value, Reference, Composite, List, Array }
+        // [Serializable] class or struct of one's own. List: List<T> of those.
+        internal enum Kind { None, Value, Reference, Composite, List }
 
         private static readonly ConcurrentDictionary<Type, Kind> s_Kinds = new ConcurrentDictionary<Type, Kind>();
         private static readonly ConcurrentDictionary<Type, FieldInfo[]> s_Fields = new ConcurrentDictionary<Type, FieldInfo[]>();
@@ -30,7 +30,7 @@ namespace UnityEngine
             {
                 Kind k = KindOf(element);
                 bool ok = k == Kind.Value || k == Kind.Reference || k == Kind.Composite;
-                return !ok ? Kind.None : t.IsArray ? Kind.Array : Kind.List;
+                return ok ? Kind.List : Kind.None;
             }
             bool system = t.Namespace != null && (t.Namespace == "System" || t.Namespace.StartsWith("System."));
             if (t.IsDefined(typeof(SerializableAttribute), false) && !system && !t.IsAbstract && !t.IsInterface
@@ -40,7 +40,6 @@ namespace UnityEngine
 
         internal static Type ElementOf(Type t)
         {
-            if (t.IsArray) return t.GetArrayRank() == 1 ? t.GetElementType() : null;
             return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
         }
 
@@ -83,7 +82,6 @@ namespace UnityEngine
                 Kind kind = KindOf(f.FieldType);
                 if (f.FieldType == typeof(string)) f.SetValue(obj, string.Empty);
                 else if (kind == Kind.List) f.SetValue(obj, Create(f.FieldType));
-                else if (kind == Kind.Array) f.SetValue(obj, Array.CreateInstance(ElementOf(f.FieldType), 0));
                 else if (kind == Kind.Composite && depth < 7) f.SetValue(obj, FillDefaults(Create(f.FieldType), depth + 1));
             }
             return obj;
@@ -113,14 +111,6 @@ namespace UnityEngine
                     var list = (IList)Create(t);
                     foreach (object item in source) list.Add(Copy(item, element, map));
                     return list;
-                }
-                case Kind.Array:
-                {
-                    if (!(value is Array source)) return null;
-                    Type element = ElementOf(t);
-                    Array array = Array.CreateInstance(element, source.Length);
-                    for (int i = 0; i < source.Length; i++) array.SetValue(Copy(source.GetValue(i), element, map), i);
-                    return array;
                 }
                 default:
                     return value;

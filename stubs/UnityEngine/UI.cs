@@ -7,10 +7,8 @@ namespace UnityEngine.EventSystems
     // The engine sends these by name (see Lifecycle); subclasses override them.
     public abstract class UIBehaviour : MonoBehaviour
     {
-        protected virtual void Awake() { }
         protected virtual void OnEnable() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
         protected virtual void OnRectTransformDimensionsChange() { }
     }
 }
