@@ -104,9 +104,9 @@ namespace Rentetor.Tools.Options
                 return false;
 
             bool register = PerformAsync(sheet, value);
-            // This TryGetAsync call consumes the value's routine just to test for one, so the
-            // value is kept only when it had pending work.
-            if(value is IOptionActionAsync valueAsync && valueAsync.TryGetAsync(out _))
+            // The value's routine is asked for only when the waits are gathered, since asking may
+            // consume it; a value with no pending work is dropped then.
+            if(value is IOptionActionAsync valueAsync)
                 data = valueAsync;
 
             return register;

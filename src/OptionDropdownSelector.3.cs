@@ -16,10 +16,10 @@ namespace Rentetor.Tools.Options
 
         /// <summary>
         /// Allowed width/height ratio, inclusive on both ends; the default spans 16/21 (about 0.76)
-        /// to 16/12 (about 1.33).
+        /// to 21/9 (about 2.33).
         /// </summary>
         [SerializeField]
-        private Vector2 _ratioRange = new Vector2((float)16 / 21, (float)16 / 12);
+        private Vector2 _ratioRange = new Vector2((float)16 / 21, (float)21 / 9);
 
         /// <summary>
         /// When set, exclusive fullscreen offers only heights found in _validResolutions, provided

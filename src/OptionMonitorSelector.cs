@@ -84,8 +84,7 @@ namespace Rentetor.Tools.Options
         public override string GetString(DisplayInfo value)
         {
             // When the display is no longer in the layout, this falls back to the main window's
-            // display. If that display is also missing, GetDefaultValue calls back into this
-            // method.
+            // display, or to no id when that display is also missing.
             if (Displays.TryGetKeyWithValue(value, out string key)) {
                 return key;
             }
@@ -94,7 +93,7 @@ namespace Rentetor.Tools.Options
 
         public override string GetDefaultValue()
         {
-            return GetString(Screen.mainWindowDisplayInfo);
+            return Displays.TryGetKeyWithValue(Screen.mainWindowDisplayInfo, out string key) ? key : string.Empty;
         }
 
         public bool TryFillOptions(SOptionDropdownData baseData, ICollection<SOptionDropdownData> options)

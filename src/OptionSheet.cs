@@ -106,8 +106,9 @@ namespace Rentetor.Tools.Options
             if (data.IsEmpty()) 
             {
                 // With no id-based entries, the sheet falls back to the first saveable value it
-                // holds; if there is none, the result is an empty string.
-                if (TryGetValue(out ISaveable item))
+                // holds when that value has no id, as Deserialize reads it; else the result is an
+                // empty string.
+                if (TryGetValue(out ISaveable item) && item is not IUniqueId)
                 {
                     return item.Serialize();
                 }

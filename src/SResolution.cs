@@ -63,12 +63,11 @@ namespace Rentetor.Tools.Options
 
         public int CompareTo(SResolution other)
         {
-            // The sign comes from height alone, the magnitude is the distance in pixels on both axes.
-            // For equal heights it returns 0 or a negative value, which means the ordering does
-            // not stay antisymmetric.
+            // The sign comes from height, then width for equal heights; the magnitude is the
+            // distance in pixels on both axes.
             int wDiff = _width - other._width;
             int hDiff = _height - other._height;
-            if(hDiff > 0)
+            if(hDiff > 0 || (hDiff == 0 && wDiff > 0))
             {
                 return hDiff + Mathf.Abs(wDiff);
             }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Rentetor.Tools.Values;
 using UnityEngine;
 using Xunit;
@@ -36,6 +37,9 @@ namespace Rentetor.Tools.Options.Tests
             page.Deserialize("{\"Entries\":[{\"EntryId\":\"VSync\",\"Json\":\"{\\\"value\\\":false,\\\"useDefault\\\":false}\"}]}");
             Assert.False(flag.GetValue);
             Assert.Equal(0.5f, gain.GetValue);
+
+            // Sheets nested in a group are not a sheet's own entries: their JSON is not saved as its.
+            Assert.Equal("", Sheet("Grouped", StandIn.Asset<OptionDataGroup>("group", "_data", new List<OptionData> { page })).Serialize());
         }
     }
 }

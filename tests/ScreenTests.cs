@@ -189,6 +189,8 @@ namespace Rentetor.Tools.Options.Tests
             Assert.False(resolution.IsRatioValid(Res(1920, 0)));
             Assert.True(resolution.IsResolutionValid(Res(1920, 1080)));
             Assert.False(resolution.IsResolutionValid(Res(1680, 1050)));
+            Assert.True(StandIn.Asset<OptionResolutionSelector>("Default", "_validResolutions", new List<SResolution> { Res(1920, 1080) }).IsResolutionValid(Res(1920, 1080)));
+            Assert.True(Res(1728, 1080).CompareTo(Res(1920, 1080)) < 0 && Res(1920, 1080).CompareTo(Res(1728, 1080)) > 0);
 
             Assert.True(resolution.TryGetClosestValidResolution(Res(1600, 900), out SResolution closest));
             Assert.Equal(Res(1600, 900), closest);
