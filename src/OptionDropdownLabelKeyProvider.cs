@@ -111,7 +111,9 @@ namespace Rentetor.Tools.Options
             foreach (var option in options)
             {
                 string key = _keyFormat.LFormatSmart(option.UniqueId);
-                table.AddEntry(key, option.UniqueId);
+                // An entry already in the table keeps its translated text.
+                if (table.GetEntry(key) == null)
+                    table.AddEntry(key, option.UniqueId);
             }
 
             table.RentetorSetDirty();

@@ -16,7 +16,7 @@ namespace Rentetor.Tools.Options
     /// Provides the locale dropdown's entries and labels; each entry id is a locale's asset name,
     /// and the label can name the language in its own tongue.
     /// </summary>
-    [CreateAssetMenu(fileName = "OptionDropdownLabelKeyProvider.provider.asset", menuName = "Rentetor/Options/OptionDropdownLabelKeyProvider")]
+    [CreateAssetMenu(fileName = "OptionDropdownLocalLabelProvider.provider.asset", menuName = "Rentetor/Options/OptionDropdownLocalLabelProvider")]
     internal class OptionDropdownLocalLabelProvider : OptionData, IOptionDropdownLabelProvider, IOptionDropdownProvider
     {
         public const string SYSTEM_ID = "SYSTEM";
@@ -118,7 +118,7 @@ namespace Rentetor.Tools.Options
                 source = _localeNativeName;
             }
 
-            if (!key.IsNullOrEmpty())
+            if (!key.IsNullOrEmpty() && locale.IsNotNull())
             {
                 if (TryGetLocaleNativeVariable(locale, out IVariable variable))
                 {

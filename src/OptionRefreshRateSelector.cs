@@ -124,7 +124,7 @@ namespace Rentetor.Tools.Options
             // Brings both ratios to a common denominator so their numerators divide directly. With
             // denominators 1 and 1000, a 60 Hz display and a 30 Hz pick become 60000 and 30000,
             // giving ratio 2.
-            if (currentRatio.denominator != value.denominator && currentRatio.denominator + value.denominator != 0)
+            if (currentRatio.denominator != value.denominator && currentRatio.denominator != 0 && value.denominator != 0)
             {
                 uint lcm = LCM(currentRatio.denominator, value.denominator);
                 currentRatio.numerator *= lcm / currentRatio.denominator;

@@ -50,6 +50,8 @@ namespace Rentetor.Tools.Options
         protected override void OnDisable()
         {
             Register(false);
+            // OnEnable checks the screen again, so a wait still running is not needed anymore.
+            _waitRoutine.SafeStopIfRunning();
             base.OnDisable();
         }
 

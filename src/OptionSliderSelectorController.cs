@@ -53,9 +53,10 @@ namespace Rentetor.Tools.Options
         }
 
         /// <summary>
-        /// Falls back to 2 steps, the minimum that keeps the Steps-1 divisor above zero.
+        /// At least 2 steps, also when there is no slider: the minimum that keeps the Steps-1
+        /// divisor above zero.
         /// </summary>
-        protected int Steps => _slider?.Steps ?? 2;
+        protected int Steps => Mathf.Max(_slider?.Steps ?? 2, 2);
 
         protected void UpdateSlider(float value)
         {
