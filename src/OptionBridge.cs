@@ -7,7 +7,7 @@ namespace Rentetor.Tools.Options
     /// Binds option sheets to their UI through the generic selectable bridge.
     /// </summary>
     [AddComponentMenu("Rentetor/Options/OptionBridge")]
-    class OptionBridge : SelectableUIBride<OptionSheet, OptionReference, OptionUiElement, OptionUI>
+    class OptionBridge : SelectableUIBridge<OptionSheet, OptionReference, OptionUiElement, OptionUI>
     {
     }
 }

@@ -54,7 +54,7 @@ namespace Rentetor.Tools.GUI
     /// <summary>
     /// Shows in its UI whatever its reference holds, and follows its changes while enabled.
     /// </summary>
-    public class SelectableUIBride<TItem, TReference, TElement, TUI> : MonoBehaviour
+    public class SelectableUIBridge<TItem, TReference, TElement, TUI> : MonoBehaviour
         where TItem : class
         where TReference : Reference<TItem>
         where TElement : SelectableUiElement<TItem>
