@@ -34,7 +34,7 @@ namespace Rentetor.Tools.Options
             {
                 // Pooled list is returned when the scope ends, so each recursion level uses its
                 // own list.
-                using var l = PoolableList<OptionSheet>.Pool(out List<OptionSheet> subSheets);
+                using var pool = PoolableList<OptionSheet>.Pool(out List<OptionSheet> subSheets);
                 sheet.FillDatas(subSheets);
                 foreach (OptionSheet subSheet in subSheets)
                 {

@@ -196,12 +196,12 @@ namespace Rentetor.Tools.Options
                 // MinRate. For example, 144 Hz with a step of 15 gives 135, 120, ... 15.
                 for(int i = Mathf.FloorToInt(((float)highest.value) / _step); i > 0; i--)
                 {
-                    int fti = Mathf.RoundToInt(i * _step);
-                    if (fti < minRate)
+                    int stepRate = Mathf.RoundToInt(i * _step);
+                    if (stepRate < minRate)
                     {
                         break;
                     }
-                    AddRefreshRate(_refreshRatesCache, new RefreshRate() { numerator = (uint)fti, denominator = 1 });
+                    AddRefreshRate(_refreshRatesCache, new RefreshRate() { numerator = (uint)stepRate, denominator = 1 });
                 }
             }
             // The list is sorted ascending and walked backwards, so the options run from highest
@@ -237,12 +237,12 @@ namespace Rentetor.Tools.Options
             // stopping early below MinRate.
             for (uint i = 2; i <= _maxVSyncCount; i++)
             {
-                RefreshRate irate = new RefreshRate() { numerator = rate.numerator, denominator = rate.denominator * i };
-                if (irate.value < minRate)
+                RefreshRate dividedRate = new RefreshRate() { numerator = rate.numerator, denominator = rate.denominator * i };
+                if (dividedRate.value < minRate)
                 {
                     return;
                 }
-                AddRefreshRate(rates, irate);
+                AddRefreshRate(rates, dividedRate);
             }
         }
 

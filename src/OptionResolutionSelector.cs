@@ -138,7 +138,6 @@ namespace Rentetor.Tools.Options
 
         public override string GetAppliedValue()
         {
-            GetAppliedResolution();
             return GetString(GetAppliedResolution());
         }
 
@@ -313,12 +312,12 @@ namespace Rentetor.Tools.Options
                 // So we create a new resolution from the current monitor size
                 // It allow us to have multiple resolution on multi-screen
                 DisplayInfo displayInfo = Screen.mainWindowDisplayInfo;
-                SResolution @new = new SResolution()
+                SResolution displaySize = new SResolution()
                 {
                     Width = displayInfo.width,
                     Height = displayInfo.height,
                 };
-                FillResolutions(@new, resolutions);
+                FillResolutions(displaySize, resolutions);
 
                 // While switching between Window and Fullscreen, Unity sometime fail to update the main Window Display Info
                 // In case that happen, we have to get them from Screen.width/height

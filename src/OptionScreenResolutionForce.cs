@@ -75,7 +75,7 @@ namespace Rentetor.Tools.Options
                 return;
             }
 
-            if (ScreenResolutionUtility.TryGetApplyRoutine(out var routine_))
+            if (ScreenResolutionUtility.TryGetApplyRoutine(out _))
             {
                 _waitRoutine = CoroutineHelper.StartAndWait(CheckRoutine());
                 return;

@@ -172,13 +172,13 @@ namespace Rentetor.Tools.Options
 
                 // A child with no stored entry is reset to its default instead of keeping a stale
                 // value.
-                if (!datas.TryGetMatchUniqueId(uId.UniqueId, out EntrySavedData saved_data))
+                if (!datas.TryGetMatchUniqueId(uId.UniqueId, out EntrySavedData savedData))
                 {
                     saveable.Clear();
                     continue;
                 }
 
-                saveable.Deserialize(saved_data.Json);
+                saveable.Deserialize(savedData.Json);
             }
         }
         /// <summary>
@@ -255,9 +255,9 @@ namespace Rentetor.Tools.Options
                 if (TryIgnoreData(item))
                     continue;
 
-                if (item is T item_as_type)
+                if (item is T typedItem)
                 {
-                    datas.Add(item_as_type);
+                    datas.Add(typedItem);
                 }
 
                 if (item is IOptionDataProvider provider)

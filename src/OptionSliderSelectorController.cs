@@ -34,10 +34,10 @@ namespace Rentetor.Tools.Options
 
         private IOptionSlider _slider = null;
 
-        private Action<float> _onGainGetterChangeCallback = null;
+        private Action<float> _onStepValueGetterChangeCallback = null;
 
-        private Action<float> OnGainGetterChangeCallback
-            => _onGainGetterChangeCallback ?? (_onGainGetterChangeCallback = ControllerRequestValueSelect);
+        private Action<float> OnStepValueGetterChangeCallback
+            => _onStepValueGetterChangeCallback ?? (_onStepValueGetterChangeCallback = ControllerRequestValueSelect);
 
         protected abstract T GetSelectedValueFromSlider(float value);
 
@@ -68,7 +68,7 @@ namespace Rentetor.Tools.Options
 
         protected override void Register(bool toggle)
         {
-            _stepValueGetter.Safe()?.Register(this, OnGainGetterChangeCallback, toggle);
+            _stepValueGetter.Safe()?.Register(this, OnStepValueGetterChangeCallback, toggle);
         }
 
         /// <summary>
