@@ -53,9 +53,9 @@ namespace Rentetor.Tools.Options.Tests
                 StandIn.Add<OptionLabelView>(label, "_target", StandIn.Add<LocalizeStringValueTarget>(label)),
                 StandIn.Add<OptionSelectorView>(slot, "_root", slot.transform) });
             Type type = typeof(OptionListController).GetNestedType("ControllerItemPooler", BindingFlags.NonPublic);
-            object rows = Activator.CreateInstance(type, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { 0 }, null);
-            StandIn.Set(rows, "_prefab", StandIn.Add<OptionControllerItem>(row, "_ui", ui));
-            return StandIn.Add<OptionListController>(Go("List"), "_entries", entries, "_pooler", rows,
+            object rowPooler = Activator.CreateInstance(type, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { 0 }, null);
+            StandIn.Set(rowPooler, "_prefab", StandIn.Add<OptionControllerItem>(row, "_ui", ui));
+            return StandIn.Add<OptionListController>(Go("List"), "_entries", entries, "_pooler", rowPooler,
                 "_separatorPooler", StandIn.New<TransformPooler>("_prefab", separator?.GetComponent<PoolableTransform>()));
         }
 

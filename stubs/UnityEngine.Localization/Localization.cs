@@ -54,7 +54,7 @@ namespace UnityEngine.Localization
             ["ChineseTraditional"] = "zh-Hant", ["Czech"] = "cs", ["Danish"] = "da", ["Dutch"] = "nl",
             ["English"] = "en", ["Estonian"] = "et", ["Faroese"] = "fo", ["Finnish"] = "fi",
             ["French"] = "fr", ["German"] = "de", ["Greek"] = "el", ["Hebrew"] = "he", ["Hindi"] = "hi",
-            ["Hungarian"] = "hu", ["Hugarian"] = "hu", ["Icelandic"] = "is", ["Indonesian"] = "id",
+            ["Hungarian"] = "hu", ["Icelandic"] = "is", ["Indonesian"] = "id",
             ["Italian"] = "it", ["Japanese"] = "ja", ["Korean"] = "ko", ["Latvian"] = "lv",
             ["Lithuanian"] = "lt", ["Norwegian"] = "no", ["Polish"] = "pl", ["Portuguese"] = "pt",
             ["Romanian"] = "ro", ["Russian"] = "ru", ["SerboCroatian"] = "hr", ["Slovak"] = "sk",
